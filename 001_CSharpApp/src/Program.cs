@@ -10,7 +10,7 @@ namespace CSharpApp
             ScriptContext context = ScriptContext.CurrentContext; 
             // Script echo output goes to the console, so hello's text appears there.
             context.Output = Console.Out; 
-            Type helloType = typeof(PhalangerLegacy); 
+            Type helloType = typeof(PhpScripts.MainScript); 
             context.IncludeScript("script.php", helloType); 
             context.Call("hello"); 
             // Arguments go to the script's add function after hello has run; the value is read

@@ -9,6 +9,9 @@ internal sealed class ScriptLauncher
 	}
 
 	[STAThread]
+	static void Main(string[] args) { Run(args); }
+
+	[STAThread]
 	public static void Run(string[] args)
 	{
 		// Runs MainScript.Main as the entry routine of "script.php", with the given directory as
