@@ -40,6 +40,9 @@ internal sealed class Launcher
 	#region Run
 
 	[STAThread]
+	static void Main(string[] args) { Run(args); }
+
+	[STAThread]
 	public static void Run(string[] args)
 	{
 		string path = @"C:\Brareto\Presentations\Phalanger (DNG)\UsingDotNetObjects";
