@@ -91,6 +91,8 @@ appContext.DeclareFunction(new RoutineDelegate(ScriptType3.CreateControl),"Hello
 appContext.DeclareType(ScriptType4.TypeDesc,"App");
 appContext.DeclareType(ScriptType1.TypeDescriptor,"HelloWindows:::MainForm");
 }
+[STAThread()]
+static void Main() { RegisterDeclarations(ApplicationContext.Default); Run(); }
 /// <summary>
 /// Entry point.
 /// </summary>
