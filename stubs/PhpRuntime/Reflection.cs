@@ -4,7 +4,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
-using System.Text;
 using PHP.Core;
 using PHP.Core.Emit;
 
@@ -130,14 +129,8 @@ namespace PHP.Library
 		/// <summary>fgets: the next line with its "\n", or false at the end.</summary>
 		public static object ReadLine(PhpResource resource)
 		{
-			var line = new StringBuilder();
-			int c;
-			while ((c = resource.Reader.Read()) >= 0)
-			{
-				line.Append((char)c);
-				if (c == '\n') break;
-			}
-			return line.Length == 0 ? (object)false : line.ToString();
+			string line = resource.Reader.ReadLine();
+			return line == null ? (object)false : line + "\n";
 		}
 	}
 }
