@@ -152,7 +152,10 @@ namespace PHP.Core
 			object target = ClrObject.Unwrap(obj);
 			if (target == null) return null;
 			if (PhpTypeDesc.Find(target.GetType(), name) is Delegate[] accessors)
-				return ClrObject.Unwrap(((GetterDelegate)accessors[0])(target));
+			{
+				object value = ((GetterDelegate)accessors[0])(target);
+				return value is PhpReference reference ? reference.value : value;
+			}
 			MemberInfo member = ClrMember(target, name);
 			if (member is PropertyInfo property) return ClrObject.Wrap(property.GetValue(target, null));
 			if (member is FieldInfo field) return ClrObject.Wrap(field.GetValue(target));
