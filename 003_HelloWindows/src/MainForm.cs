@@ -1,6 +1,5 @@
 using System.ComponentModel;
 using PHP.Core;
-using ScriptType1 = HelloWindows.MainForm;
 
 namespace HelloWindows
 {
@@ -14,7 +13,7 @@ public virtual object btnClicked(ScriptContext context)
 {
 
 {
-context.Stack.AddFrame(Operators.GetProperty(Operators.GetObjectFieldDirect(this.NativeObject,this.@txt,@"txt",ScriptType1.TypeDescriptor,false),@"Text",ScriptType1.TypeDescriptor,false)); Operators.InvokeMethod(Operators.GetObjectFieldDirect(this.NativeObject,this.@web,@"web",ScriptType1.TypeDescriptor,false),@"Navigate", ScriptType1.TypeDescriptor, context);return null;
+context.Stack.AddFrame(Operators.GetProperty(Operators.GetObjectFieldDirect(this.NativeObject,this.@txt,@"txt",MainForm.TypeDescriptor,false),@"Text",MainForm.TypeDescriptor,false)); Operators.InvokeMethod(Operators.GetObjectFieldDirect(this.NativeObject,this.@web,@"web",MainForm.TypeDescriptor,false),@"Navigate", MainForm.TypeDescriptor, context);return null;
 }
 }
 }

@@ -8,12 +8,9 @@ using PHP.Library;
 using PHP.Core.Reflection;
 using PHP.Core.Emit;
 using Convert = PHP.Core.Convert;
-using ScriptType1 = HelloWindows.MainForm;
-using ScriptType2 = PHP.Core.PhpObject;
-using ScriptType3 = global::Module;
-using ScriptType4 = global::App;
-using ScriptType5 = System.Windows.Forms.Form;
-using ScriptType6 = System.Windows.Forms.Application;
+using MainForm = HelloWindows.MainForm;
+using Form = System.Windows.Forms.Form;
+using Application = System.Windows.Forms.Application;
 
 #pragma warning disable 109
 #pragma warning disable 162
@@ -32,7 +29,7 @@ object @name = stack.PeekValue(1);
 object @ctrls = stack.PeekValue(2);
 object @props = stack.PeekValue(3);
 stack.RemoveFrame();
-return ScriptType3.CreateControl(context, @name, @ctrls, @props);
+return Module.CreateControl(context, @name, @ctrls, @props);
 }
 [global::System.ComponentModel.EditorBrowsableAttribute(EditorBrowsableState.Never)]
 public static object CreateControl(ScriptContext context, object name, object ctrls, object props)
@@ -87,9 +84,9 @@ AllNamingContext = new NamingContext(new string[] { "System:::", "System:::Drawi
 internal static void RegisterDeclarations(ApplicationContext appContext)
 {
 // The script name registered here matches the CalleeName set in the stack wrapper.
-appContext.DeclareFunction(new RoutineDelegate(ScriptType3.CreateControl),"HelloWindows:::CreateCtrl",PhpMemberAttributes.Public | PhpMemberAttributes.Static);
-appContext.DeclareType(ScriptType4.TypeDesc,"App");
-appContext.DeclareType(ScriptType1.TypeDescriptor,"HelloWindows:::MainForm");
+appContext.DeclareFunction(new RoutineDelegate(Module.CreateControl),"HelloWindows:::CreateCtrl",PhpMemberAttributes.Public | PhpMemberAttributes.Static);
+appContext.DeclareType(App.TypeDesc,"App");
+appContext.DeclareType(MainForm.TypeDescriptor,"HelloWindows:::MainForm");
 }
 [STAThread()]
 static void Main() { RegisterDeclarations(ApplicationContext.Default); Run(); }
@@ -101,7 +98,7 @@ static public void Run()
 {
 // STAThread on Run gives the single-threaded apartment that Windows Forms and the WebBrowser
 // control need.
-ScriptContext.RunApplication(new RoutineDelegate(ScriptType4.Main),null,null);}
+ScriptContext.RunApplication(new RoutineDelegate(App.Main),null,null);}
 }
 
 #region App
@@ -119,7 +116,7 @@ public static object Main(object instance, PhpStack stack)
 stack.CalleeName = "Main";
 ScriptContext context = stack.Context;
 stack.RemoveFrame();
-return ScriptType4.Main(context);
+return App.Main(context);
 }
 [global::System.ComponentModel.EditorBrowsableAttribute(EditorBrowsableState.Never)]
 public static object Main(ScriptContext context)
@@ -129,14 +126,14 @@ public static object Main(ScriptContext context)
 context.Stack.AddFrame();
 // Visual styles are enabled before the form and its controls are created, as Windows Forms
 // requires.
-Operators.InvokeStaticMethod(DTypeDesc.Create(typeof(ScriptType6).TypeHandle),@"EnableVisualStyles", null, ScriptType4.TypeDesc, context);
+Operators.InvokeStaticMethod(DTypeDesc.Create(typeof(Application).TypeHandle),@"EnableVisualStyles", null, App.TypeDesc, context);
 context.Stack.AddFrame();
-ScriptType1 form = new ScriptType1(context,true);
-ScriptType1.__construct(form, context.Stack);
+MainForm form = new MainForm(context,true);
+MainForm.__construct(form, context.Stack);
 context.Stack.AddFrame(ClrObject.Wrap(form));
 // Application.Run takes the wrapped form from the frame pushed above and returns only when that
 // form closes.
-Operators.InvokeStaticMethod(DTypeDesc.Create(typeof(ScriptType6).TypeHandle),@"Run", null, ScriptType4.TypeDesc, context); return null;
+Operators.InvokeStaticMethod(DTypeDesc.Create(typeof(Application).TypeHandle),@"Run", null, App.TypeDesc, context); return null;
 }
 }
 #endregion
@@ -162,7 +159,7 @@ public static new void __InitializeStaticFields(ScriptContext context)
 public App(ScriptContext context, bool newInstance): base(context, newInstance)
 {
 // Only an exact App takes this descriptor, so a derived type's descriptor is not overwritten here.
-if (this.GetType() == typeof(App)) typeDesc = ScriptType4.TypeDesc;
+if (this.GetType() == typeof(App)) typeDesc = App.TypeDesc;
 __InitializeNonStaticFields(context);
 __InitializeStaticFields(context);
 }
@@ -193,7 +190,7 @@ namespace HelloWindows
 #region MainForm
 [global::PHP.Core.ImplementsType]
 [global::System.Serializable()]
-public partial class MainForm : ScriptType5
+public partial class MainForm : Form
 {
 [global::System.ComponentModel.EditorBrowsableAttribute (EditorBrowsableState.Never)] public PhpReference @txt;
 [global::System.ComponentModel.EditorBrowsableAttribute (EditorBrowsableState.Never)] public PhpReference @btn;
@@ -218,7 +215,7 @@ public virtual object __construct(ScriptContext context)
 {
 
 {
-context.Stack.AddFrame(); Operators.InvokeMethod(this.NativeObject,@"InitializeComponent", ScriptType1.TypeDescriptor, context);return null;
+context.Stack.AddFrame(); Operators.InvokeMethod(this.NativeObject,@"InitializeComponent", MainForm.TypeDescriptor, context);return null;
 }
 }
 [global::System.Runtime.CompilerServices.SpecialName()]
@@ -242,22 +239,22 @@ public virtual object InitializeComponent(ScriptContext context)
 {
 
 {
-context.Stack.AddFrame(); Operators.InvokeMethod(this.NativeObject,@"SuspendLayout", ScriptType1.TypeDescriptor, context);bool success;context.Stack.AddFrame(800,600);System.Drawing.Size clientSize = Convert.TryObjectToStruct<System.Drawing.Size>(Operators.NewClr(DTypeDesc.Create(typeof(System.Drawing.Size).TypeHandle),context),out success);if (!success)PhpException.PropertyTypeMismatch("System:::Windows:::Forms:::Form","ClientSize");this.ClientSize = clientSize;
+context.Stack.AddFrame(); Operators.InvokeMethod(this.NativeObject,@"SuspendLayout", MainForm.TypeDescriptor, context);bool success;context.Stack.AddFrame(800,600);System.Drawing.Size clientSize = Convert.TryObjectToStruct<System.Drawing.Size>(Operators.NewClr(DTypeDesc.Create(typeof(System.Drawing.Size).TypeHandle),context),out success);if (!success)PhpException.PropertyTypeMismatch("System:::Windows:::Forms:::Form","ClientSize");this.ClientSize = clientSize;
 string name = Convert.TryObjectToString(@"MainFrom",out success);if (!success)PhpException.PropertyTypeMismatch("System:::Windows:::Forms:::Control","Name");this.Name = name;
-string text = Convert.TryObjectToString(@"PHP Web Browser",out success);if (!success)PhpException.PropertyTypeMismatch("System:::Windows:::Forms:::Form","Text");((ScriptType5)this).Text = text;
+string text = Convert.TryObjectToString(@"PHP Web Browser",out success);if (!success)PhpException.PropertyTypeMismatch("System:::Windows:::Forms:::Form","Text");this.Text = text;
 
 {
-Operators.SetObjectFieldDirect(ScriptType3.CreateControl(context,@"TextBox",ClrObject.WrapDynamic(this.Controls),new PhpArray(0,5){{@"Left",10},{@"Top",10},{@"Width",700},{@"Height",22},{@"Anchor",13}}),this.NativeObject,this.@txt,@"txt",ScriptType1.TypeDescriptor);
-Operators.SetObjectFieldDirect(ScriptType3.CreateControl(context,@"Button",ClrObject.WrapDynamic(this.Controls),new PhpArray(0,6){{@"Left",720},{@"Top",10},{@"Width",70},{@"Height",22},{@"Text","Go!"},{@"Anchor",9}}),this.NativeObject,this.@btn,@"btn",ScriptType1.TypeDescriptor);
+Operators.SetObjectFieldDirect(Module.CreateControl(context,@"TextBox",ClrObject.WrapDynamic(this.Controls),new PhpArray(0,5){{@"Left",10},{@"Top",10},{@"Width",700},{@"Height",22},{@"Anchor",13}}),this.NativeObject,this.@txt,@"txt",MainForm.TypeDescriptor);
+Operators.SetObjectFieldDirect(Module.CreateControl(context,@"Button",ClrObject.WrapDynamic(this.Controls),new PhpArray(0,6){{@"Left",720},{@"Top",10},{@"Width",70},{@"Height",22},{@"Text","Go!"},{@"Anchor",9}}),this.NativeObject,this.@btn,@"btn",MainForm.TypeDescriptor);
 {
-object clickEvent = Operators.GetProperty(Operators.GetObjectFieldDirect(this.NativeObject,this.@btn,@"btn",ScriptType1.TypeDescriptor,false),@"Click",ScriptType1.TypeDescriptor,false);
+object clickEvent = Operators.GetProperty(Operators.GetObjectFieldDirect(this.NativeObject,this.@btn,@"btn",MainForm.TypeDescriptor,false),@"Click",MainForm.TypeDescriptor,false);
 context.Stack.AddFrame(new PhpArray(2,0) { PhpVariable.Copy(this.NativeObject,CopyReason.Unknown),"btnClicked" });
-context.Stack.AddFrame(new PhpReference(Operators.New(DTypeDesc.Create(typeof(System.EventHandler).TypeHandle),ScriptType1.TypeDescriptor,context,ScriptBootstrap.AllNamingContext)));
-Operators.InvokeMethod(clickEvent,@"Add", ScriptType1.TypeDescriptor, context);
+context.Stack.AddFrame(new PhpReference(Operators.New(DTypeDesc.Create(typeof(System.EventHandler).TypeHandle),MainForm.TypeDescriptor,context,ScriptBootstrap.AllNamingContext)));
+Operators.InvokeMethod(clickEvent,@"Add", MainForm.TypeDescriptor, context);
 }
-Operators.SetObjectFieldDirect(ScriptType3.CreateControl(context,@"WebBrowser",ClrObject.WrapDynamic(this.Controls),new PhpArray(0,5){{@"Left",10},{@"Top",40},{@"Width",780},{@"Height",540},{@"Anchor",15}}),this.NativeObject,this.@web,@"web",ScriptType1.TypeDescriptor);
-context.Stack.AddFrame(false); Operators.InvokeMethod(this.NativeObject,@"ResumeLayout", ScriptType1.TypeDescriptor, context);
-context.Stack.AddFrame(); Operators.InvokeMethod(this.NativeObject,@"PerformLayout", ScriptType1.TypeDescriptor, context);return null;
+Operators.SetObjectFieldDirect(Module.CreateControl(context,@"WebBrowser",ClrObject.WrapDynamic(this.Controls),new PhpArray(0,5){{@"Left",10},{@"Top",40},{@"Width",780},{@"Height",540},{@"Anchor",15}}),this.NativeObject,this.@web,@"web",MainForm.TypeDescriptor);
+context.Stack.AddFrame(false); Operators.InvokeMethod(this.NativeObject,@"ResumeLayout", MainForm.TypeDescriptor, context);
+context.Stack.AddFrame(); Operators.InvokeMethod(this.NativeObject,@"PerformLayout", MainForm.TypeDescriptor, context);return null;
 }
 }
 }
