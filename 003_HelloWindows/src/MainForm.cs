@@ -13,7 +13,7 @@ public virtual object btnClicked(ScriptContext context)
 {
 
 {
-context.Stack.AddFrame(Operators.GetProperty(Operators.GetObjectFieldDirect(this.NativeObject,this.@txt,@"txt",MainForm.TypeDescriptor,false),@"Text",MainForm.TypeDescriptor,false)); Operators.InvokeMethod(Operators.GetObjectFieldDirect(this.NativeObject,this.@web,@"web",MainForm.TypeDescriptor,false),@"Navigate", MainForm.TypeDescriptor, context);return null;
+context.Stack.AddFrame(Operators.GetProperty(Operators.GetObjectFieldDirect(this.NativeObject,this.@txt,@"txt",MainForm.TypeDesc,false),@"Text",MainForm.TypeDesc,false)); Operators.InvokeMethod(Operators.GetObjectFieldDirect(this.NativeObject,this.@web,@"web",MainForm.TypeDesc,false),@"Navigate", MainForm.TypeDesc, context);return null;
 }
 }
 }

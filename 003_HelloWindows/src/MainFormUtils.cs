@@ -86,7 +86,7 @@ internal static void RegisterDeclarations(ApplicationContext appContext)
 // The script name registered here matches the CalleeName set in the stack wrapper.
 appContext.DeclareFunction(new RoutineDelegate(Module.CreateControl),"HelloWindows:::CreateCtrl",PhpMemberAttributes.Public | PhpMemberAttributes.Static);
 appContext.DeclareType(App.TypeDesc,"App");
-appContext.DeclareType(MainForm.TypeDescriptor,"HelloWindows:::MainForm");
+appContext.DeclareType(MainForm.TypeDesc,"HelloWindows:::MainForm");
 }
 [STAThread()]
 static void Main() { RegisterDeclarations(ApplicationContext.Default); Run(); }
@@ -196,7 +196,7 @@ public partial class MainForm : Form
 [global::System.ComponentModel.EditorBrowsableAttribute (EditorBrowsableState.Never)] public PhpReference @btn;
 [global::System.ComponentModel.EditorBrowsableAttribute (EditorBrowsableState.Never)] public PhpReference @web;
 [global::System.ComponentModel.EditorBrowsableAttribute(EditorBrowsableState.Never)]
-public new static readonly PhpTypeDesc/*!*/ TypeDescriptor;
+public new static readonly PhpTypeDesc/*!*/ TypeDesc;
 [global::System.ComponentModel.EditorBrowsableAttribute(EditorBrowsableState.Never)]
 protected readonly ClrObject NativeObject;
 #region User members of MainForm: fields, methods, ... (no code changes here)
@@ -215,7 +215,7 @@ public virtual object __construct(ScriptContext context)
 {
 
 {
-context.Stack.AddFrame(); Operators.InvokeMethod(this.NativeObject,@"InitializeComponent", MainForm.TypeDescriptor, context);return null;
+context.Stack.AddFrame(); Operators.InvokeMethod(this.NativeObject,@"InitializeComponent", MainForm.TypeDesc, context);return null;
 }
 }
 [global::System.Runtime.CompilerServices.SpecialName()]
@@ -239,22 +239,22 @@ public virtual object InitializeComponent(ScriptContext context)
 {
 
 {
-context.Stack.AddFrame(); Operators.InvokeMethod(this.NativeObject,@"SuspendLayout", MainForm.TypeDescriptor, context);bool success;context.Stack.AddFrame(800,600);System.Drawing.Size clientSize = Convert.TryObjectToStruct<System.Drawing.Size>(Operators.NewClr(DTypeDesc.Create(typeof(System.Drawing.Size).TypeHandle),context),out success);if (!success)PhpException.PropertyTypeMismatch("System:::Windows:::Forms:::Form","ClientSize");this.ClientSize = clientSize;
+context.Stack.AddFrame(); Operators.InvokeMethod(this.NativeObject,@"SuspendLayout", MainForm.TypeDesc, context);bool success;context.Stack.AddFrame(800,600);System.Drawing.Size clientSize = Convert.TryObjectToStruct<System.Drawing.Size>(Operators.NewClr(DTypeDesc.Create(typeof(System.Drawing.Size).TypeHandle),context),out success);if (!success)PhpException.PropertyTypeMismatch("System:::Windows:::Forms:::Form","ClientSize");this.ClientSize = clientSize;
 string name = Convert.TryObjectToString(@"MainFrom",out success);if (!success)PhpException.PropertyTypeMismatch("System:::Windows:::Forms:::Control","Name");this.Name = name;
 string text = Convert.TryObjectToString(@"PHP Web Browser",out success);if (!success)PhpException.PropertyTypeMismatch("System:::Windows:::Forms:::Form","Text");this.Text = text;
 
 {
-Operators.SetObjectFieldDirect(Module.CreateControl(context,@"TextBox",ClrObject.WrapDynamic(this.Controls),new PhpArray(0,5){{@"Left",10},{@"Top",10},{@"Width",700},{@"Height",22},{@"Anchor",13}}),this.NativeObject,this.@txt,@"txt",MainForm.TypeDescriptor);
-Operators.SetObjectFieldDirect(Module.CreateControl(context,@"Button",ClrObject.WrapDynamic(this.Controls),new PhpArray(0,6){{@"Left",720},{@"Top",10},{@"Width",70},{@"Height",22},{@"Text","Go!"},{@"Anchor",9}}),this.NativeObject,this.@btn,@"btn",MainForm.TypeDescriptor);
+Operators.SetObjectFieldDirect(Module.CreateControl(context,@"TextBox",ClrObject.WrapDynamic(this.Controls),new PhpArray(0,5){{@"Left",10},{@"Top",10},{@"Width",700},{@"Height",22},{@"Anchor",13}}),this.NativeObject,this.@txt,@"txt",MainForm.TypeDesc);
+Operators.SetObjectFieldDirect(Module.CreateControl(context,@"Button",ClrObject.WrapDynamic(this.Controls),new PhpArray(0,6){{@"Left",720},{@"Top",10},{@"Width",70},{@"Height",22},{@"Text","Go!"},{@"Anchor",9}}),this.NativeObject,this.@btn,@"btn",MainForm.TypeDesc);
 {
-object clickEvent = Operators.GetProperty(Operators.GetObjectFieldDirect(this.NativeObject,this.@btn,@"btn",MainForm.TypeDescriptor,false),@"Click",MainForm.TypeDescriptor,false);
+object clickEvent = Operators.GetProperty(Operators.GetObjectFieldDirect(this.NativeObject,this.@btn,@"btn",MainForm.TypeDesc,false),@"Click",MainForm.TypeDesc,false);
 context.Stack.AddFrame(new PhpArray(2,0) { PhpVariable.Copy(this.NativeObject,CopyReason.Unknown),"btnClicked" });
-context.Stack.AddFrame(new PhpReference(Operators.New(DTypeDesc.Create(typeof(System.EventHandler).TypeHandle),MainForm.TypeDescriptor,context,ScriptBootstrap.AllNamingContext)));
-Operators.InvokeMethod(clickEvent,@"Add", MainForm.TypeDescriptor, context);
+context.Stack.AddFrame(new PhpReference(Operators.New(DTypeDesc.Create(typeof(System.EventHandler).TypeHandle),MainForm.TypeDesc,context,ScriptBootstrap.AllNamingContext)));
+Operators.InvokeMethod(clickEvent,@"Add", MainForm.TypeDesc, context);
 }
-Operators.SetObjectFieldDirect(Module.CreateControl(context,@"WebBrowser",ClrObject.WrapDynamic(this.Controls),new PhpArray(0,5){{@"Left",10},{@"Top",40},{@"Width",780},{@"Height",540},{@"Anchor",15}}),this.NativeObject,this.@web,@"web",MainForm.TypeDescriptor);
-context.Stack.AddFrame(false); Operators.InvokeMethod(this.NativeObject,@"ResumeLayout", MainForm.TypeDescriptor, context);
-context.Stack.AddFrame(); Operators.InvokeMethod(this.NativeObject,@"PerformLayout", MainForm.TypeDescriptor, context);return null;
+Operators.SetObjectFieldDirect(Module.CreateControl(context,@"WebBrowser",ClrObject.WrapDynamic(this.Controls),new PhpArray(0,5){{@"Left",10},{@"Top",40},{@"Width",780},{@"Height",540},{@"Anchor",15}}),this.NativeObject,this.@web,@"web",MainForm.TypeDesc);
+context.Stack.AddFrame(false); Operators.InvokeMethod(this.NativeObject,@"ResumeLayout", MainForm.TypeDesc, context);
+context.Stack.AddFrame(); Operators.InvokeMethod(this.NativeObject,@"PerformLayout", MainForm.TypeDesc, context);return null;
 }
 }
 }
@@ -274,7 +274,7 @@ return obj.btnClicked(context);
 #region Static Initializer, .ctor && __PopulateTypeDesc
 static MainForm()
 {
-TypeDescriptor = PhpTypeDesc.Create(typeof(MainForm).TypeHandle);
+TypeDesc = PhpTypeDesc.Create(typeof(MainForm).TypeHandle);
 }
 
 /// <summary>
