@@ -123,35 +123,35 @@ namespace App.Demos
 
 			//   l.Add("cz","Ahoj svete!") ;
 			context.Stack.AddFrame("cz", "Ahoj svete!");
-			Operators.InvokeMethod(l, "Add", (DTypeDesc)null, context);
+			Operators.InvokeMethod(l, "Add", null, context);
 
 			//   l.Add("en","Hello world!") ;
 			context.Stack.AddFrame("en", "Hello world!");
-			Operators.InvokeMethod(l, "Add", (DTypeDesc)null, context);
+			Operators.InvokeMethod(l, "Add", null, context);
 
 			//   l.Add("fr","Salut le Monde!") ;
 			context.Stack.AddFrame("fr", "Salut le Monde!");
-			Operators.InvokeMethod(l, "Add", (DTypeDesc)null, context);
+			Operators.InvokeMethod(l, "Add", null, context);
 
 			//   l.Add("de","Hallo Welt!") ;
 			context.Stack.AddFrame("de", "Hallo Welt!");
-			Operators.InvokeMethod(l, "Add", (DTypeDesc)null, context);
+			Operators.InvokeMethod(l, "Add", null, context);
 
 			//   l.Add(42,"Something evil!") ;
 			context.Stack.AddFrame(42, "Something evil!");
-			Operators.InvokeMethod(l, "Add", (DTypeDesc)null, context);
+			Operators.InvokeMethod(l, "Add", null, context);
 
 			//   l.Add(new Random(),"Something evil!") ;
 			context.Stack.AddFrame();
 			context.Stack.AddFrame(new PhpReference(Operators.NewClr(DTypeDesc.Create(typeof(global::System.Random).TypeHandle), context)), "Something evil!");
-			Operators.InvokeMethod(l, "Add", (DTypeDesc)null, context);
+			Operators.InvokeMethod(l, "Add", null, context);
 
 			//   cz = "";
 			cz.value = "";
 
 			//  if(l.TryGetValue("cz",out cz)) echo cz;
 			context.Stack.AddFrame("cz", cz);
-			if (PHP.Core.Convert.ObjectToBoolean(Operators.InvokeMethod(l, "TryGetValue", (DTypeDesc)null, context).value))
+			if (PHP.Core.Convert.ObjectToBoolean(Operators.InvokeMethod(l, "TryGetValue", null, context).value))
 			{
 				context.Echo(cz.value);
 			}
@@ -182,7 +182,7 @@ namespace App.Demos
 			context.Stack.AddFrame();
 			// Closes the open List<> over the type named by t; unknown names raise an error
 			// because of ThrowErrors, with autoload tried first.
-			l = Operators.New(Operators.MakeGenericTypeInstantiation(DTypeDesc.Create(typeof(global::System.Collections.Generic.List<>).TypeHandle), PHP.Core.Convert.ObjectToTypeDesc(t, ResolveTypeFlags.UseAutoload | ResolveTypeFlags.ThrowErrors, (DTypeDesc)null, context, Launcher.Namespaces)), (DTypeDesc)null, context, Launcher.Namespaces);
+			l = Operators.New(Operators.MakeGenericTypeInstantiation(DTypeDesc.Create(typeof(global::System.Collections.Generic.List<>).TypeHandle), PHP.Core.Convert.ObjectToTypeDesc(t, ResolveTypeFlags.UseAutoload | ResolveTypeFlags.ThrowErrors, null, context, Launcher.Namespaces)), null, context, Launcher.Namespaces);
 
 			IPhpEnumerable enumerable = vals as IPhpEnumerable;
 			// A non-enumerable vals reports an error and returns the list empty.
@@ -191,13 +191,13 @@ namespace App.Demos
 			else
 			{
 				//   foreach(vals as value) l.Add(value) ;
-				System.Collections.IDictionaryEnumerator/*!*/ enumerator = enumerable.GetForeachEnumerator(false, false, (DTypeDesc)null);
+				System.Collections.IDictionaryEnumerator/*!*/ enumerator = enumerable.GetForeachEnumerator(false, false, null);
 				while (enumerator.MoveNext())
 				{
 					value.value = enumerator.Value;
 					// Each Add needs a fresh frame holding only the current element.
 					context.Stack.AddFrame(value);
-					Operators.InvokeMethod(l, "Add", (DTypeDesc)null, context);
+					Operators.InvokeMethod(l, "Add", null, context);
 				}
 			}
 
@@ -232,7 +232,7 @@ namespace App.Demos
 			else
 			{
 				//   foreach(l as value) echo "Item: ",value,"\n" ;
-				for (System.Collections.IDictionaryEnumerator/*!*/ enumerator = enumerable.GetForeachEnumerator(false, false, (DTypeDesc)null); enumerator.MoveNext(); )
+				for (System.Collections.IDictionaryEnumerator/*!*/ enumerator = enumerable.GetForeachEnumerator(false, false, null); enumerator.MoveNext(); )
 				{
 					value = enumerator.Value;
 					context.Echo("Item: ");
