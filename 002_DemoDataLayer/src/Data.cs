@@ -77,9 +77,9 @@ namespace DemoDataLayer
         /// Categories 1, 5 and 6 are themed "green"; every other ID, including unknown ones, gets
         /// "default".
         /// </summary>
-        private string GetTheme(int p)
+        private string GetTheme(int categoryId)
         {
-            switch (p)
+            switch (categoryId)
             {
                 case 1:
                 case 5:
